@@ -48,6 +48,11 @@ namespace PaintDotNet
         public T First { get; }
 
         public U Second { get; }
+
+        public override string ToString()
+        {
+            return First + ", " + Second;
+        }
     }
 
     public struct ColorBgra

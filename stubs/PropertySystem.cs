@@ -28,7 +28,7 @@ namespace PaintDotNet.PropertySystem
             {
                 if (!Accepts(value))
                 {
-                    throw new ArgumentOutOfRangeException(Name, value, Name + " refuses this value.");
+                    throw new ArgumentOutOfRangeException(Name, value, "The value is outside what the property accepts.");
                 }
                 this.value = value;
             }

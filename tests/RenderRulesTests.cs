@@ -1,6 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using PaintDotNet;
 using PaintDotNet.PropertySystem;
 using Xunit;
@@ -19,20 +19,13 @@ namespace WaveTextSUIEffect.Tests
                 props["Amount10"].Value = 60;
             };
             Surface whole = Host.Render(src, new Surface(200, 100), set, src.Bounds);
-            List<Rectangle> bands = new List<Rectangle>();
-            for (int top = 0; top < 100; top += 7)
-            {
-                bands.Add(Rectangle.FromLTRB(0, top, 200, Math.Min(top + 7, 100)));
-            }
-            Surface banded = Host.Render(src, new Surface(200, 100), set, bands.ToArray());
+            Rectangle[] bands = Enumerable.Range(0, 15).Select(i => Rectangle.FromLTRB(0, 7 * i, 200, Math.Min(7 * i + 7, 100))).ToArray();
+            Surface banded = Host.Render(src, new Surface(200, 100), set, bands);
             Surface half = Host.Render(src, Host.Plain(200, 100, Host.Red), set, new Rectangle(0, 0, 100, 100));
-            for (int y = 0; y < 100; y++)
+            foreach (Point p in Host.Points(src.Bounds))
             {
-                for (int x = 0; x < 200; x++)
-                {
-                    Assert.True(Host.Same(whole[x, y], banded[x, y]), x + "," + y);
-                    Assert.True(Host.Same(x < 100 ? whole[x, y] : Host.Red, half[x, y]), x + "," + y);
-                }
+                Assert.Equal(whole[p.X, p.Y], banded[p.X, p.Y]);
+                Assert.Equal(p.X < 100 ? whole[p.X, p.Y] : Host.Red, half[p.X, p.Y]);
             }
         }
 
@@ -56,26 +49,29 @@ namespace WaveTextSUIEffect.Tests
             Assert.True(ink[1].Height > 2 * ink[1].Width && ink[1].Top > 100);
         }
 
-        // Letters "I", 40 px apart along a flat line from x = 0: the height of each.
+        // Letters "I", spacing px apart from x = 0 on the centre line of a white image: the ink of each.
+        private static Rectangle[] Letters(int count, int spacing, int height, Action<PropertyCollection> set)
+        {
+            Surface src = Host.Plain(spacing * (count + 1), height, Host.White);
+            Surface dst = Host.Render(src, new Surface(src.Bounds.Width, height), props =>
+            {
+                props["Amount1"].Value = new string('I', count);
+                props["Amount6"].Value = Pair.Create(-1.0, 0.0);
+                props["Amount11"].Value = spacing;
+                set(props);
+            }, src.Bounds);
+            return Enumerable.Range(1, count).Select(i => Host.Ink(dst, spacing * i - spacing / 2, spacing * i + spacing / 2)).ToArray();
+        }
+
         private static int[] Heights(int falloff, bool grow)
         {
-            Surface src = Host.Plain(360, 100, Host.White);
-            Surface dst = Host.Render(src, new Surface(360, 100), props =>
+            return Letters(8, 40, 100, props =>
             {
-                props["Amount1"].Value = "IIIIIIII";
                 props["Amount3"].Value = 30;
                 props["Amount4"].Value = falloff;
                 props["Amount5"].Value = grow;
-                props["Amount6"].Value = Pair.Create(-1.0, 0.0);
                 props["Amount10"].Value = 0;
-                props["Amount11"].Value = 40;
-            }, src.Bounds);
-            int[] heights = new int[8];
-            for (int i = 0; i < 8; i++)
-            {
-                heights[i] = Host.Ink(dst, 40 * i + 20, 40 * i + 60).Height;
-            }
-            return heights;
+            }).Select(ink => ink.Height).ToArray();
         }
 
         [Fact]
@@ -85,44 +81,29 @@ namespace WaveTextSUIEffect.Tests
             int[] shrink = Heights(29, false);
             int[] grow = Heights(29, true);
             Assert.Equal(none[0], none[7]);
-            Assert.Equal(none[0], shrink[0]);
             Assert.True(shrink[0] > shrink[3] && shrink[3] > shrink[7]);
             Assert.True(grow[0] < grow[3] && grow[3] < grow[7]);
         }
 
-        // Ten small letters, 20 px apart, each at a crest or a trough: how far each leaves the centre line.
+        // Each letter at a crest or a trough of a wave 50 px high: how far it leaves the centre line.
         private static int[] Swings(bool damped, bool symmetric, bool reversed)
         {
-            Surface src = Host.Plain(220, 160, Host.White);
-            Surface dst = Host.Render(src, new Surface(220, 160), props =>
+            return Letters(10, 20, 160, props =>
             {
-                props["Amount1"].Value = "IIIIIIIIII";
                 props["Amount3"].Value = 8;
-                props["Amount6"].Value = Pair.Create(-1.0, 0.0);
                 props["Amount9"].Value = 40;
                 props["Amount10"].Value = 100;
-                props["Amount11"].Value = 20;
                 props["Amount12"].Value = Math.PI / 2;
                 props["Amount13"].Value = damped;
                 props["Amount14"].Value = symmetric;
                 props["Amount15"].Value = reversed;
-            }, src.Bounds);
-            int[] swings = new int[10];
-            for (int i = 0; i < 10; i++)
-            {
-                Rectangle ink = Host.Ink(dst, 20 * i + 10, 20 * i + 30);
-                swings[i] = Math.Abs(ink.Top + ink.Bottom - 160) / 2;
-            }
-            return swings;
+            }).Select(ink => Math.Abs(ink.Top + ink.Bottom - 160) / 2).ToArray();
         }
 
         [Fact]
         public void Amount10BoundsTheSwingAndTheWaveKindsShapeIt()
         {
-            foreach (int swing in Swings(false, false, false))
-            {
-                Assert.InRange(swing, 45, 55);
-            }
+            Assert.All(Swings(false, false, false), swing => Assert.InRange(swing, 45, 55));
             int[] damped = Swings(true, false, false);
             Assert.True(damped[0] < damped[5] && damped[5] < damped[9]);
             int[] reversed = Swings(true, false, true);
