@@ -54,16 +54,6 @@ namespace PaintDotNet.PropertySystem
                 base.Value = value;
             }
         }
-
-        protected override bool Accepts(object value)
-        {
-            return value is T && IsValid((T)value);
-        }
-
-        protected virtual bool IsValid(T value)
-        {
-            return true;
-        }
     }
 
     public class StringProperty : Property<string>
@@ -75,9 +65,9 @@ namespace PaintDotNet.PropertySystem
             this.maxLength = maxLength;
         }
 
-        protected override bool IsValid(string value)
+        protected override bool Accepts(object value)
         {
-            return value.Length <= maxLength;
+            return value is string text && text.Length <= maxLength;
         }
     }
 
@@ -85,6 +75,11 @@ namespace PaintDotNet.PropertySystem
     {
         public BooleanProperty(object name, bool defaultValue) : base(name, defaultValue)
         {
+        }
+
+        protected override bool Accepts(object value)
+        {
+            return value is bool;
         }
     }
 
@@ -99,9 +94,9 @@ namespace PaintDotNet.PropertySystem
             this.maxValue = maxValue;
         }
 
-        protected override bool IsValid(T value)
+        protected override bool Accepts(object value)
         {
-            return value.CompareTo(minValue) >= 0 && value.CompareTo(maxValue) <= 0;
+            return value is T scalar && scalar.CompareTo(minValue) >= 0 && scalar.CompareTo(maxValue) <= 0;
         }
     }
 
@@ -130,9 +125,9 @@ namespace PaintDotNet.PropertySystem
             this.maxValue = maxValue;
         }
 
-        protected override bool IsValid(Pair<double, double> value)
+        protected override bool Accepts(object value)
         {
-            return value.First >= minValue.First && value.First <= maxValue.First && value.Second >= minValue.Second && value.Second <= maxValue.Second;
+            return value is Pair<double, double> pair && pair.First >= minValue.First && pair.First <= maxValue.First && pair.Second >= minValue.Second && pair.Second <= maxValue.Second;
         }
     }
 
@@ -145,7 +140,7 @@ namespace PaintDotNet.PropertySystem
             this.valueChoices = valueChoices;
         }
 
-        protected override bool IsValid(object value)
+        protected override bool Accepts(object value)
         {
             return Array.IndexOf(valueChoices, value) >= 0;
         }

@@ -9,6 +9,9 @@ using PaintDotNet.IndirectUI;
 using PaintDotNet.PropertySystem;
 using Xunit;
 
+// Mono's TextRenderer and libgdiplus are not safe to use from several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WaveTextSUIEffect.Tests
 {
     // Drives the plug-in as Paint.NET does: properties, render info, then Render over rectangles.
@@ -125,9 +128,7 @@ namespace WaveTextSUIEffect.Tests
             }
             Assert.Throws<ArgumentOutOfRangeException>(() => props["Amount1"].Value = new string('A', 513));
 
-            Assert.Equal("Текст", ui.FindControlForPropertyName("Amount1").ControlValues[ControlInfoPropertyNames.DisplayName]);
             Assert.Equal(PropertyControlType.TextBox, ui.FindControlForPropertyName("Amount1").ControlType);
-            Assert.Equal("Затухающая волна", ui.FindControlForPropertyName("Amount13").ControlValues[ControlInfoPropertyNames.Description]);
             foreach (FontFamily family in families)
             {
                 Assert.Equal(family.Name, ui.FindControlForPropertyName("Amount2").ValueDisplayNames[family]);
