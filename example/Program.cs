@@ -27,11 +27,7 @@ namespace WaveTextSUIHost
             using (Bitmap input = new Bitmap(args[0]))
             {
                 src = new Surface(input.Width, input.Height);
-                using (Graphics g = Graphics.FromImage(src.CreateAliasedBitmap()))
-                {
-                    g.CompositingMode = CompositingMode.SourceCopy;
-                    g.DrawImage(input, src.Bounds);
-                }
+                Copy(input, src.CreateAliasedBitmap());
             }
             int rgb = int.Parse(args[2].TrimStart('#'), NumberStyles.HexNumber);
             WaveTextSUIEffectPlugin effect = new WaveTextSUIEffectPlugin();
@@ -77,8 +73,20 @@ namespace WaveTextSUIHost
                 bands[i] = Rectangle.Intersect(src.Bounds, new Rectangle(0, 32 * i, src.Bounds.Width, 32));
                 effect.Render(bands, i, 1);
             }
-            dst.CreateAliasedBitmap().Save(args[1], ImageFormat.Png);
+            // The surface's memory is premultiplied; a plain bitmap saves plain colours.
+            Bitmap output = new Bitmap(src.Bounds.Width, src.Bounds.Height);
+            Copy(dst.CreateAliasedBitmap(), output);
+            output.Save(args[1], ImageFormat.Png);
             return 0;
+        }
+
+        private static void Copy(Image from, Bitmap to)
+        {
+            using (Graphics g = Graphics.FromImage(to))
+            {
+                g.CompositingMode = CompositingMode.SourceCopy;
+                g.DrawImage(from, new Rectangle(Point.Empty, to.Size));
+            }
         }
 
         // The text as typed, a font by its shown name, the centre as x,y, numbers, true or false.
