@@ -65,7 +65,8 @@ namespace PaintDotNet
 
     // The pixels are pinned for the process's life and held premultiplied, as
     // libgdiplus draws straight into Format32bppPArgb memory; the indexer
-    // gives and takes plain colours.
+    // gives and takes plain colours. RenderArgs draws on Bitmap, which lives as long
+    // as the surface.
     public class Surface
     {
         private readonly int[] pixels;
