@@ -132,6 +132,13 @@ namespace WaveTextSUIEffect
             Amount1 = newToken.GetProperty<StringProperty>(PropertyNames.Amount1).Value;
             FontFamily fmly = (FontFamily)newToken.GetProperty<StaticListChoiceProperty>(PropertyNames.Amount2).Value;
             Amount2 = new FontFamily(fmly.Name);
+            string tm1 = " You can not use Font-";
+            string tm2 = " . \n It does not support FontStyle-Regular.\n Changes Font-Arial";
+            if (!Amount2.IsStyleAvailable(FontStyle.Regular))
+            {
+                MessageBox.Show(tm1 + Amount2.Name + tm2,"Font Error");
+                Amount2 = new FontFamily("Arial");
+            }
             Amount3 = newToken.GetProperty<Int32Property>(PropertyNames.Amount3).Value;
             Amount4 = newToken.GetProperty<Int32Property>(PropertyNames.Amount4).Value;
             Amount5 = newToken.GetProperty<BooleanProperty>(PropertyNames.Amount5).Value;
@@ -180,9 +187,10 @@ namespace WaveTextSUIEffect
             double Y = (Amount6.Second + 1.0) / 2.0;
             int CenterX = (int)Math.Round(X * Right);
             int CenterY = (int)Math.Round(Y * Bottom);
-            Graphics g = new RenderArgs(dst).Graphics;
+            RenderArgs dstArgs = new RenderArgs(dst);
+            Graphics g = dstArgs.Graphics;
             g.TextRenderingHint = TextRenderingHint.AntiAlias;
-            g.Clip = new Region(rect);
+            g.SetClip(rect);
             g.TranslateTransform(CenterX, CenterY);
             int lenT = Amount1.Length;
             string[] arr = new string[Amount8*lenT];
@@ -194,13 +202,6 @@ namespace WaveTextSUIEffect
             int lenWB = 0;
             string strFrm = "";
             int Amo4 = Amount4;
-            string tm1 = " You can not use Font-";
-            string tm2 = " . \n It does not support FontStyle-Regular.\n Changes Font-Arial";
-            if (!Amount2.IsStyleAvailable(FontStyle.Regular))
-            {
-                MessageBox.Show(tm1 + Amount2.Name + tm2,"Font Error");
-                Amount2 = new FontFamily("Arial");
-            }
             
             for (int y = rect.Top; y < rect.Bottom; y++)
             {
@@ -320,8 +321,11 @@ namespace WaveTextSUIEffect
                    Size sz = TextRenderer.MeasureText(arr[i], drawFont);
                    if (Amount7 == true) g.DrawString(arr[i], drawFont, clrBrush, -sz.Height / 2 - y, x - sz.Width / 2);
                    else g.DrawString(arr[i], drawFont, clrBrush, x - sz.Width / 2, -sz.Height / 2 - y);
+                   drawFont.Dispose();
                 }
             }
+            dstArgs.Dispose();
+            clrBrush.Dispose();
         }
     }
 }

@@ -114,7 +114,7 @@ namespace PaintDotNet
         }
     }
 
-    public class RenderArgs
+    public class RenderArgs : IDisposable
     {
         private Graphics graphics;
 
@@ -135,6 +135,11 @@ namespace PaintDotNet
                 }
                 return graphics;
             }
+        }
+
+        public void Dispose()
+        {
+            graphics?.Dispose();
         }
     }
 
