@@ -232,7 +232,7 @@ namespace WaveTextSUIEffect
                    {
                       if (i < lenWB / 2)
                       {
-                         diapazon = Convert.ToInt32(difY * 2 * i / lenWB);
+                         diapazon = difY * 2 * i / lenWB;
                          if (Amount13 == false) diapazon = difY;
                          if (Amo4 >= Amount3) Amo4 = Amount3 - 1;
                          if (Amount5 == false)
@@ -245,7 +245,7 @@ namespace WaveTextSUIEffect
                       
                       if (i >= lenWB / 2)
                       {
-                         diapazon = Convert.ToInt32(difY * 2 * (lenWB - i) / lenWB);
+                         diapazon = difY * 2 * (lenWB - i) / lenWB;
                          if (Amount13 == false) diapazon = difY;
                          if (Amo4 >= Amount3) Amo4 = Amount3 - 1;
                          if (Amount5 == false)
@@ -263,7 +263,7 @@ namespace WaveTextSUIEffect
                    {
                       if (i < lenWB / 2)
                       {
-                         diapazon = Convert.ToInt32(difY * 2 * (lenWB / 2 - i) / lenWB);
+                         diapazon = difY * 2 * (lenWB / 2 - i) / lenWB;
                          if (Amount13 == false) diapazon = difY;
                          if (Amo4 >= Amount3) Amo4 = Amount3 - 1;
                          if (Amount5 == false)
@@ -276,7 +276,7 @@ namespace WaveTextSUIEffect
                       
                       if (i >= lenWB / 2)
                       {
-                         diapazon = Convert.ToInt32(difY * 2 * (i - lenWB / 2) / lenWB);
+                         diapazon = difY * 2 * (i - lenWB / 2) / lenWB;
                          if (Amount13 == false) diapazon = difY;
                          if (Amo4 >= Amount3) Amo4 = Amount3 - 1;
                          if (Amount5 == false)
@@ -290,7 +290,7 @@ namespace WaveTextSUIEffect
                    
                    if (Amount14 == false && Amount15 == false)
                    {
-                      diapazon = Convert.ToInt32(difY * i / lenWB);
+                      diapazon = difY * i / lenWB;
                       if (Amount13 == false) diapazon = difY;
                       if (diapazon < 0) diapazon = 0;
                       if (Amo4 >= Amount3) Amo4 = Amount3 - 1;
@@ -304,7 +304,7 @@ namespace WaveTextSUIEffect
                    
                    if (Amount14 == false && Amount15 == true)
                    {
-                      diapazon = Convert.ToInt32(difY * (lenWB - i) / lenWB);
+                      diapazon = difY * (lenWB - i) / lenWB;
                       if (Amount13 == false) diapazon = difY;
                       if (diapazon < 0) diapazon = 0;
                       if (Amo4 >= Amount3) Amo4 = Amount3 - 1;
