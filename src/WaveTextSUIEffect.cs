@@ -180,8 +180,7 @@ namespace WaveTextSUIEffect
         {
             ColorBgra clr1 = EnvironmentParameters.PrimaryColor;
             SolidBrush clrBrush = new SolidBrush(Color.FromArgb(clr1.A, clr1.R, clr1.G, clr1.B));
-            Rectangle bnd = dst.Bounds;
-            int Right = bnd.Right;
+            int Right = dst.Bounds.Right;
             int Bottom = dst.Bounds.Bottom;
             double X = (Amount6.First + 1.0) / 2.0;
             double Y = (Amount6.Second + 1.0) / 2.0;
